@@ -46,7 +46,7 @@ namespace run
 			entering = true;
 			leaving = false;
 
-			enter = new Drop(from: 300f, to: 150f, durationInFrames: 10f);
+			enter = new Drop(300f, 150f, 10f);
 			leave = new EmptyDrop(0f);
 		}
 		public override void Leave()
@@ -58,7 +58,7 @@ namespace run
 			leaving = true;
 
 			enter = new EmptyDrop(150f);
-			leave = new Drop(from: 300f, to: 150f, durationInFrames: 10f);
+			leave = new Drop(300f, 150f, 10f);
 		}
 	}
 }

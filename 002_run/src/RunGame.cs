@@ -74,6 +74,9 @@ namespace run {
 
         private void onExiting(object sender, EventArgs e) {
             shutdownDistrSession = true;
+            // No Update runs after exiting, so sharing is stopped here for the process to end.
+            if (distrSession != null)
+                distrSession.StopUpdate();
         }
 
         protected override void LoadContent() {
@@ -105,6 +108,7 @@ namespace run {
             mainMenu.StorageDeviceChanged += onStorageDeviceChanged;
             mainMenu.QuitGame += onQuit;
             mainMenu.StartGame += loadGame;
+            mainMenu.LocalScoresUpdateRequired += asyncSaveLocalScores;
             // Keeping the previous state makes it update and draw behind the menu, for example a
             // game that was left.
             prevGameState = rememberPrevious ? currentState : null;

@@ -87,22 +87,23 @@ namespace run
                 {
                     ensureCorrectContainer(containerName, () => 
                     {
-                        var writer = new StringBuilder();
                         var s = store.GetStore();
                         foreach (var e in s)
                         {
-                            // Each entry repeats the store version and its data version ahead of
-                            // its data, all into one file.
+                            // Each entry gets its own file, named by its key with the extension of
+                            // fileName, holding the store version and its data version ahead of
+                            // its data, as LoadKeyValueStore reads them.
+                            var writer = new StringBuilder();
                             writer.AppendLine(store.StoreVersion);
                             writer.AppendLine(e.Value.Version.ToString());
                             writer.Append(e.Value.Data);
-                        }
-                        try
-                        {
-                            writeText(fileName, writer.ToString());
-                        }
-                        catch (IOException)
-                        {
+                            try
+                            {
+                                writeText(e.Key + Path.GetExtension(fileName), writer.ToString());
+                            }
+                            catch (IOException)
+                            {
+                            }
                         }
                     });
                 }
@@ -281,9 +282,9 @@ namespace run
                                 string data = "";
                                 while (i < lines.Length)
                                 {
-                                    // Lines are rejoined with CRLF, so data always ends with a
-                                    // line break even if the stored text did not.
-                                    data += lines[i] + "\r\n";
+                                    // Lines are rejoined with the platform's line break, as
+                                    // AppendLine wrote them, so data always ends with one.
+                                    data += lines[i] + Environment.NewLine;
                                     i++;
                                 }
                                 string key = Path.GetFileNameWithoutExtension(file);
@@ -416,12 +417,11 @@ namespace run
         }
 
         /// <summary>
-        /// string.GetHashCode is not guaranteed stable across runtimes or platforms, so a file
-        /// written under one may fail its check under another.
+        /// An MD5 of the UTF-8 text: the same text gives the same hash in every process.
         /// </summary>
         private static string createHash(string text)
         {
-            return text.GetHashCode().ToString();
+            return Convert.ToHexString(System.Security.Cryptography.MD5.HashData(Encoding.UTF8.GetBytes(text)));
         }
     }
 }

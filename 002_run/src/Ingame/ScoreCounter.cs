@@ -24,7 +24,7 @@ namespace run.Ingame
 
         float scoreTextWidth;
 
-        public ScoreCounter(ContentManager content, string[] scoreText)
+        public ScoreCounter(ContentManager content, params string[] scoreText)
         {
             // The label's first frame width is cached and used for layout, so all label frames are
             // assumed to share that width.

@@ -401,7 +401,9 @@ namespace run.Menus
         {
             // Pins the loader to hardware thread 3 so it stays off the main thread's core;
             // SetProcessorAffinity exists only on the Xbox build of XNA.
+#if XBOX
             loadingThread.SetProcessorAffinity(new int[] { 3 });
+#endif
 
             // Loading through the shared ContentManager caches each asset, so later loads of the
             // same name return the preloaded instance.

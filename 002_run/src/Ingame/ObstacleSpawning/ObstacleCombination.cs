@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 
 namespace run.Ingame.ObstacleSpawning
 {
-    delegate void ObstacleCombinationDone();
 
     /// <summary>
     /// An ordered queue of obstacles spawned once the scrolled distance passes each one's offset,

@@ -1,7 +1,5 @@
 namespace run.Ingame.ObstacleSpawning
 {
-    delegate void ObstacleSpawnFunction(Camera cam);
-
     class QueuedObstacle
     {
         public bool Done { get; private set; }
