@@ -23,6 +23,7 @@ namespace DistributedStorage
         private bool disconnectMe;
 
         private Thread updateThread;
+        private volatile bool stopRequested;
 
         private LocalNetworkGamer getLocalGamer(NetworkSession session)
         {
@@ -45,7 +46,7 @@ namespace DistributedStorage
             this.player = playerIndex;
 
             var lookTime = DateTime.Now;
-            while (DateTime.Now - lookTime < lookForSessionTime)
+            while (DateTime.Now - lookTime < lookForSessionTime && !stopRequested)
             {
                 try
                 {
@@ -70,7 +71,7 @@ namespace DistributedStorage
                 Thread.Sleep(100);
             }
 
-            return hostSession();
+            return stopRequested ? null : hostSession();
         }
 
         private AvailableNetworkSession chooseBestSession(AvailableNetworkSessionCollection sessions)
@@ -125,13 +126,6 @@ namespace DistributedStorage
                 registerCallbacks(networkSession);
 
                 return networkSession;
-            }
-            catch (ThreadAbortException)
-            {
-                if (networkSession != null && !networkSession.IsDisposed)
-                    networkSession.Dispose();
-
-                throw;
             }
             catch (Exception)
             {
@@ -205,15 +199,17 @@ namespace DistributedStorage
             {
                 if (updateThread != null)
                 {
-                    updateThread.Abort();
+                    stopRequested = true;
                     updateThread.Join();
+                    updateThread = null;
+                    stopRequested = false;
                 }
             }
         }
 
         private void updateLoop()
         {
-            while (true)
+            while (!stopRequested)
             {
                 findAndManageSession(player);
             }
@@ -224,7 +220,7 @@ namespace DistributedStorage
             using (var networkSession = EstablishSession(player))
             {
                 disconnectMe = false;
-                while (networkSession != null && !disconnectMe && !shouldDisconnect(networkSession))
+                while (networkSession != null && !disconnectMe && !shouldDisconnect(networkSession) && !stopRequested)
                 {
                     Thread.Sleep(50);
                     updateSessionInProgress(networkSession);
