@@ -42,7 +42,7 @@ namespace Tests
         private volatile int frame;
         private volatile bool stopped;
 
-        public RunGame Game { get; }
+        public new RunGame Game { get; }
         public string StorageDir { get; }
 
         private GameDriver(RunGame game, string storageDir) : base(game)

@@ -4,7 +4,6 @@ using Microsoft.Xna.Framework;
 
 namespace run.Ingame.ObstacleSpawning
 {
-
     /// <summary>
     /// An ordered queue of obstacles spawned once the scrolled distance passes each one's offset,
     /// ending with an end marker that raises Done.
