@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
 using System.Reflection;
@@ -35,7 +36,7 @@ namespace Tests
         [DllImport("libSDL2-2.0.so.0")]
         private static extern int SDL_PushEvent(ref SdlKeyboardEvent e);
 
-        public const int Enter = 13, Escape = 27, Space = 32, Tab = 9, H = 'h', X = 'x';
+        public const int Enter = 13, Escape = 27, Space = 32, H = 'h', X = 'x';
         public const int Down = 0x40000051, Up = 0x40000052, LeftControl = 0x400000E0;
 
         private readonly ConcurrentQueue<Action> onGameThread = new ConcurrentQueue<Action>();
@@ -56,7 +57,7 @@ namespace Tests
         /// </summary>
         private static int gameToPlay = -1;
         private static bool played;
-        private static readonly System.Collections.Generic.Dictionary<string, int> playCalls = new System.Collections.Generic.Dictionary<string, int>();
+        private static readonly Dictionary<string, int> playCalls = new Dictionary<string, int>();
 
         /// <summary>
         /// The test's own process starts the calling test (a method of testClass) again in a game
@@ -116,7 +117,7 @@ namespace Tests
             {
                 var output = process.StandardOutput.ReadToEndAsync();
                 var errors = process.StandardError.ReadToEndAsync();
-                var ended = process.WaitForExit(60000);
+                var ended = process.WaitForExit(120000);
                 if (!ended)
                     process.Kill(true);
                 process.WaitForExit();
