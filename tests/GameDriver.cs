@@ -9,6 +9,7 @@ using System.Runtime.ExceptionServices;
 using System.Runtime.InteropServices;
 using System.Threading;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Input;
 using run;
 using Xunit;
 
@@ -36,7 +37,7 @@ namespace Tests
         [DllImport("libSDL2-2.0.so.0")]
         private static extern int SDL_PushEvent(ref SdlKeyboardEvent e);
 
-        public const int Enter = 13, Escape = 27, Space = 32, H = 'h', X = 'x';
+        public const int Tab = 9, Enter = 13, Escape = 27, Space = 32, H = 'h', X = 'x';
         public const int Down = 0x40000051, Up = 0x40000052, LeftControl = 0x400000E0;
 
         private readonly ConcurrentQueue<Action> onGameThread = new ConcurrentQueue<Action>();
@@ -117,7 +118,7 @@ namespace Tests
             {
                 var output = process.StandardOutput.ReadToEndAsync();
                 var errors = process.StandardError.ReadToEndAsync();
-                var ended = process.WaitForExit(120000);
+                var ended = process.WaitForExit(180000);
                 if (!ended)
                     process.Kill(true);
                 process.WaitForExit();
@@ -223,12 +224,24 @@ namespace Tests
             Hold(key, 3);
         }
 
+        /// <summary>
+        /// Lets the key go only once the game's own input has seen it down for the given frames,
+        /// and returns once it has seen it up, so no press is lost when one poll of SDL's events
+        /// would hold both.
+        /// </summary>
         public void Hold(int key, int frames)
         {
             push(SdlKeyDown, key);
+            waitForTheGameToSee(key, true);
             WaitFrames(frames);
             push(SdlKeyUp, key);
-            WaitFrames(3);
+            waitForTheGameToSee(key, false);
+        }
+
+        private void waitForTheGameToSee(int key, bool down)
+        {
+            var xnaKey = key == Down ? Keys.Down : key == Up ? Keys.Up : key == LeftControl ? Keys.LeftControl : (Keys)char.ToUpperInvariant((char)key);
+            WaitUntil(() => Field<Controls>(Game, "controls").KeyboardState.IsKeyDown(xnaKey) == down, 10, $"the game to see key {xnaKey} {(down ? "down" : "up")}");
         }
 
         /// <summary>
