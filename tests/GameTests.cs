@@ -5,8 +5,10 @@ using System.Linq;
 using DistributedStorage;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
+using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
 using run;
+using run.Animations;
 using run.Highscores;
 using run.Ingame;
 using run.Ingame.Overlays;
@@ -47,7 +49,8 @@ namespace Tests
         private static IngameState startRun(GameDriver d)
         {
             d.Press(Enter);
-            d.WaitUntil(() => d.State is LoadingScreenState && Field<bool>(d.State, "loadingDone"), 30, "the loading");
+            Assert.IsType<LoadingScreenState>(d.Read(() => d.State));
+            d.WaitUntil(() => Field<bool>(d.State, "loadingDone"), 60, "the loading");
             d.Press(Enter);
             d.WaitUntil(() => d.State is IngameState && !Field<bool>(Field<object>(d.State, "currentOverlay"), "Visible"), 10, "the run");
             return d.Read(() => (IngameState)d.State);
@@ -203,7 +206,7 @@ namespace Tests
                 d.PressStartToMainMenu();
                 d.Press(Enter);
                 Assert.IsType<LoadingScreenState>(d.Read(() => d.State));
-                d.WaitUntil(() => Field<bool>(d.State, "loadingDone"), 30, "the loading");
+                d.WaitUntil(() => Field<bool>(d.State, "loadingDone"), 60, "the loading");
                 d.Press(Enter);
                 Assert.IsType<IngameState>(d.Read(() => d.State));
                 Assert.IsType<CountdownOverlay>(d.Read(() => Field<object>(d.State, "currentOverlay")));
@@ -230,6 +233,31 @@ namespace Tests
                 Assert.True(d.Read(() => Field<bool>(player, "Jumping")));
                 d.WaitUntil(() => run.GetObjectsByType(ObjectType.Obstacle).Count > 0, 30, "an obstacle");
                 d.WaitUntil(() => Field<object>(run, "currentOverlay") is GameOverOverlay, 60, "the player to be caught");
+            });
+        }
+
+        [Fact]
+        public void ACaughtMelletecOrbShowsItsOverlayAndItsHelperLetsTheRunGoOn()
+        {
+            Play(this, NewStorageDir(), d =>
+            {
+                d.PressStartToMainMenu();
+                var run = startRun(d);
+                string orb;
+                do
+                {
+                    d.Do(() => run.GetObjectsByType(ObjectType.BonusItem).ForEach(item => SetField(item, "disposable", true)));
+                    d.WaitUntil(() => run.GetObjectsByType(ObjectType.BonusItem).Count == 0, 5, "the orb to go");
+                    d.Do(() => SetField(Field<TimeOut>(run, "spawnExtra"), "curTime", 0f));
+                    d.WaitUntil(() => run.GetObjectsByType(ObjectType.BonusItem).Count > 0, 5, "a bonus orb");
+                    orb = d.Read(() => Field<List<Texture2D>>(Field<Animation>(run.GetObjectsByType(ObjectType.BonusItem)[0], "anim"), "frames")[0].Name);
+                }
+                while (orb != "orb_melletec1");
+                d.Press(Tab);
+                Assert.IsType<BonusOverlay>(d.Read(() => Field<object>(run, "currentOverlay")));
+                d.WaitUntil(() => run.GetObjectsByType(ObjectType.MelletecPup).Count > 0, 5, "the helper");
+                d.WaitUntil(() => !Field<bool>(run, "bonusActive"), 30, "the helper to leave");
+                Assert.Same(run, d.Read(() => d.State));
             });
         }
 

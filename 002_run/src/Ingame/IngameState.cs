@@ -632,7 +632,7 @@ namespace run.Ingame
         public void CreateStar(Vector2 position)
         {
             particleEngine.CreateParticle(
-                ParticleType.Smoke, position, new Vector2(), "star" + (GameRandom.GetInt(5) + 1)
+                ParticleType.Smoke, position, new Vector2(), new[] { "star" + (GameRandom.GetInt(5) + 1) }
             );
         }
 
