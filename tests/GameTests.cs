@@ -2,11 +2,14 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
+using System.Threading;
 using DistributedStorage;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.GamerServices;
 using Microsoft.Xna.Framework.Graphics;
 using Microsoft.Xna.Framework.Media;
+using Microsoft.Xna.Framework.Storage;
 using run;
 using run.Animations;
 using run.Highscores;
@@ -40,6 +43,11 @@ namespace Tests
         private static string containerDir(GameDriver d)
         {
             return Path.Combine(d.StorageDir, RunGame.HighscoresContainer);
+        }
+
+        private static T storage<T>(string name)
+        {
+            return (T)typeof(run.Storage).GetField(name, BindingFlags.NonPublic | BindingFlags.Static).GetValue(null);
         }
 
         /// <summary>
@@ -352,6 +360,44 @@ namespace Tests
                 Assert.Equal(("friend\n900\n", 0), (store["friend"].Data, store["friend"].Version));
                 Assert.Equal((Me + "\n1234\n", 0), (store[Me].Data, store[Me].Version));
                 Assert.Equal(new[] { 1234, 900 }, d.Read(() => Field<HighscoreList>(d.Game, "globalScores").Scores.Select(e => e.Score)));
+            });
+        }
+
+        [Fact]
+        public void StorageClosesNoContainerInUseSkipsAMissingFileAndWithoutADeviceStillStartsSharing()
+        {
+            Play(this, NewStorageDir(), d =>
+            {
+                d.PressStartToMainMenu();
+                // The file is read once the game's container is closed and another one opened.
+                run.Storage.Load("other", "missing.txt", text => Assert.Fail("a missing file was read"));
+                d.WaitUntil(() => storage<StorageContainer>("currentContainer")?.DisplayName == "other", 5, "the other container");
+                d.WaitFrames(10);
+                Assert.True(run.Storage.StorageAvailable);
+
+                var device = storage<StorageDevice>("storageDevice");
+                var container = storage<StorageContainer>("currentContainer");
+                using (var closed = new ManualResetEventSlim())
+                {
+                    // A container call in progress holds the lock; the close waits for it.
+                    lock (typeof(run.Storage))
+                    {
+                        run.Storage.SetDevice(device, closed.Set);
+                        Thread.Sleep(500);
+                        Assert.Same(container, storage<StorageContainer>("currentContainer"));
+                        Assert.False(container.IsDisposed);
+                    }
+                    Assert.True(closed.Wait(5000), "the container to close");
+                }
+
+                // The storage selector gave no device.
+                var sharing = d.Read(() => Field<DistributionSession>(d.Game, "distrSession"));
+                d.Do(() => sharing.StopUpdate());
+                d.Do(() => Call<object>(d.Game, "onStorageDeviceChanged", (object)null));
+                d.WaitUntil(() => Field<DistributionSession>(d.Game, "distrSession") != sharing, 5, "sharing to start without storage");
+                KeyValueStore loaded = null;
+                run.Storage.LoadKeyValueStore(RunGame.GameName, RunGame.GameVersion, store => loaded = store);
+                Assert.Equal(0, loaded.Count);
             });
         }
 

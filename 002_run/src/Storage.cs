@@ -173,6 +173,7 @@ namespace run
         {
             if(storageDevice == null || !StorageAvailable)
             {
+                onDone(false);
                 return;
             }
             try
@@ -190,6 +191,7 @@ namespace run
         {
             if (storageDevice == null || !StorageAvailable)
             {
+                onDone(false);
                 return;
             }
             try
@@ -235,10 +237,16 @@ namespace run
 
         /// <summary>
         /// Reads every file in the container as one entry keyed by file name without extension;
-        /// files with bad hashes or another store version are skipped.
+        /// files with bad hashes or another store version are skipped. Without storage, cont gets
+        /// an empty store.
         /// </summary>
         public static void LoadKeyValueStore(string containerName, string kvStoreVersion, Action<KeyValueStore> cont)
         {
+            if (storageDevice == null || !StorageAvailable)
+            {
+                cont(new KeyValueStore(kvStoreVersion));
+                return;
+            }
             lock (typeof(Storage))
             {
                 ensureCorrectContainer(containerName, () =>
@@ -247,6 +255,7 @@ namespace run
                         {
                             if (storageDevice == null || !StorageAvailable)
                             {
+                                cont(new KeyValueStore(kvStoreVersion));
                                 return;
                             }
                             var store = new KeyValueStore(kvStoreVersion);
@@ -380,6 +389,11 @@ namespace run
                         currentContainer = null;
                         StorageError();
                     }
+                    catch (IOException)
+                    {
+                        // A missing or damaged file is swallowed here, as the callers catch it
+                        // when the container is already open, so it cannot end the process.
+                    }
                 }, null);
             }
             catch (InvalidOperationException)
@@ -391,7 +405,8 @@ namespace run
 
         /// <summary>
         /// Disposal runs on a pool thread and onDone follows there, so callers cannot assume it
-        /// completes before returning.
+        /// completes before returning. Both run under the lock that the other container calls
+        /// take, so none of them uses or reopens the container in between.
         /// </summary>
         private static void closeContainer(Action onDone)
         {
@@ -402,17 +417,20 @@ namespace run
             }
             ThreadPool.QueueUserWorkItem(x =>
             {
-                try
+                lock (typeof(Storage))
                 {
-                    currentContainer.Dispose();
-                    while (!currentContainer.IsDisposed) ;
+                    try
+                    {
+                        currentContainer.Dispose();
+                        while (!currentContainer.IsDisposed) ;
+                    }
+                    finally
+                    {
+                        // Cleared even if Dispose throws, so the next call opens a fresh container.
+                        currentContainer = null;
+                    }
+                    onDone();
                 }
-                finally
-                {
-                    // Cleared even if Dispose throws, so the next call opens a fresh container.
-                    currentContainer = null;
-                }
-                onDone();
             });
         }
 
