@@ -213,10 +213,11 @@ namespace Tests
             {
                 d.PressStartToMainMenu();
                 d.Press(Enter);
-                Assert.IsType<LoadingScreenState>(d.Read(() => d.State));
+                var loading = d.Read(() => (LoadingScreenState)d.State);
                 d.WaitUntil(() => Field<bool>(d.State, "loadingDone"), 60, "the loading");
                 d.Press(Enter);
                 Assert.IsType<IngameState>(d.Read(() => d.State));
+                Assert.True(d.Read(() => Field<bool>(Field<object>(loading, "startButton"), "leaving")), "the start hint leaves");
                 Assert.IsType<CountdownOverlay>(d.Read(() => Field<object>(d.State, "currentOverlay")));
                 d.WaitUntil(() => MediaPlayer.State == MediaState.Playing && MediaPlayer.Queue.ActiveSong == d.Game.Content.Load<Song>("track"), 10, "the in-game music");
             });
@@ -239,6 +240,11 @@ namespace Tests
                 d.WaitFrames(10);
                 d.Hold(Space, 2);
                 Assert.True(d.Read(() => Field<bool>(player, "Jumping")));
+                d.WaitUntil(() => run.GetObjectsByType(ObjectType.Zombie).Count > 0, 10, "a zombie");
+                var zombie = d.Read(() => run.GetObjectsByType(ObjectType.Zombie)[0]);
+                d.Do(() => run.CreateExplosion(zombie.HitBoxPosition + zombie.HitBoxSize / 2, Explosion.ExplosionType.Missile));
+                d.WaitFrames(3);
+                Assert.True(d.Read(() => zombie.Disposable), "the explosion kills the zombie it covers");
                 d.WaitUntil(() => run.GetObjectsByType(ObjectType.Obstacle).Count > 0, 30, "an obstacle");
                 d.WaitUntil(() => Field<object>(run, "currentOverlay") is GameOverOverlay, 60, "the player to be caught");
             });

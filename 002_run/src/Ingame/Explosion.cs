@@ -5,8 +5,8 @@ using run.Animations;
 
 namespace run.Ingame {
     /// <summary>
-    /// Short lived blast: shakes the camera once and can be disposed once its 0.3 time to live has
-    /// run out.
+    /// Short lived blast: shakes the camera and kills the zombies it covers once, and can be
+    /// disposed once its 0.3 time to live has run out.
     /// </summary>
     internal class Explosion : GameObject {
 
@@ -64,9 +64,11 @@ namespace run.Ingame {
         public override void Update(float gameplayTimeFactor, float eyeCandyTimeFactor, Controls controls, Camera cam) {
             ttl -= gameplayTimeFactor;
             anim.Update(eyeCandyTimeFactor);
-            // The flag makes the shake happen on the first update only, not on every frame.
+            // The flag makes the shake and the kill happen on the first update only, not on every
+            // frame.
             if (!killedStuff) {
                 Parent.shakeCam();
+                killStuff();
                 killedStuff = true;
             }
         }

@@ -49,9 +49,10 @@ namespace run.Menus
         private readonly System.Threading.Thread loadingThread;
 
         /// <summary>
-        /// Written by the loading thread and read by Update without a lock.
+        /// Written by the loading thread and read by Update without a lock; volatile, so the assets
+        /// loaded before it is set are seen once it reads true.
         /// </summary>
-        private bool loadingDone = false;
+        private volatile bool loadingDone = false;
 
         private readonly DropButtonHint startButton;
 
@@ -381,11 +382,10 @@ namespace run.Menus
                 startButton.Leave();
             }
 
-            if (loadingDone == true)
+            // Once done is set, the button stays leaving and a second press is not taken.
+            if (loadingDone == true && done == false)
             {
                 startButton.Enter();
-                // The press stays accepted after done is set, so a second press calls doneCallback
-                // again.
                 if (controls.HasKeyBeenPressed(Keys.Enter) == true || controls.HasButtonBeenPressed(Buttons.A) == true)
                 {
                     activateSound.Play();
