@@ -82,10 +82,10 @@ namespace run.Animations
             float factorCurrTime = (int)currentFrame + 1 - currentFrame;
 
             // Cross-fade only in the last 30% of each frame; at 0.2 remaining the current frame
-            // gets alpha 0.066 and the next 0.934.
+            // gets alpha 0.667 and the next 0.333.
             if (smooth && factorCurrTime <= 0.3f)
             {
-                factorCurr = factorCurrTime * 0.33f;
+                factorCurr = factorCurrTime / 0.3f;
                 factorNext = 1 - factorCurr;
             }
 

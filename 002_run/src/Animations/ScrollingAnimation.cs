@@ -25,9 +25,9 @@ namespace run.Animations
         public void Draw(SpriteBatch spriteBatch, float posY) 
         {
             // ProperModulo keeps the position in [0, 1280) for negative offsets too; the second
-            // copy sits one width to the left. Example: offset -100 gives 1180 and -101.
+            // copy sits one width to the left. Example: offset -100 gives 1180 and -100.
             Vector2 drawPos = new Vector2(GameMath.ProperModulo(Offset, 1280f), posY);
-            Vector2 drawPos2 = new Vector2(GameMath.ProperModulo(Offset, 1280f) - 1281f, posY);
+            Vector2 drawPos2 = new Vector2(GameMath.ProperModulo(Offset, 1280f) - 1280f, posY);
             anim.Draw(spriteBatch, drawPos);
             anim.Draw(spriteBatch, drawPos2);
         }

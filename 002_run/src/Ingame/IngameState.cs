@@ -188,10 +188,11 @@ namespace run.Ingame
             spawnExtra = new TimeOut(20.0f, FuncTools.YCombinator(new Func<Action, Action>(f => delegate
             {
                 bool noBonuses = GetObjectsByType(ObjectType.BonusItem).Count <= 0;
-                // Returning here skips the rescheduling at the bottom, so spawnExtra is not
-                // replaced and no new bonus timeout is set.
                 if (bonusActive || !noBonuses || GetObjectsByType(ObjectType.Player).Count <= 0)
+                {
+                    spawnExtra = new TimeOut(20.0f + GameRandom.GetFloat(30.0f), f);
                     return;     // There is already a bonus on screen, try again after next timeout
+                }
 
                 switch (GameRandom.GetInt(3))
                 {
@@ -313,6 +314,7 @@ namespace run.Ingame
 
         private void onBackToMainMenu()
         {
+            heartbeat.Stop();
             BackToMainMenu();
         }
 

@@ -215,9 +215,7 @@ namespace run.Ingame
                 // shootDelay without replaying the sound.
                 if (shootDelay <= 0 && !Parent.MuteSounds)
                 {
-                    var inst = gunSound.CreateInstance();
-                    inst.Volume = 0.3f;
-                    inst.Play();
+                    gunSound.Play(0.3f, 0f, 0f);
                 }
 
                 shootDelay = 0.1f;

@@ -71,7 +71,7 @@ namespace run.Menus
             // in focus receives the real controls.
             for (int i = 0; i < offlineHighscoreScreens.Length; i++)
             {
-                bool hasFocus = !currentPlayer.PlayerOnline && currentScreen == i;
+                bool hasFocus = !(currentPlayer.PlayerOnline || Guide.IsTrialMode) && currentScreen == i;
                 offlineHighscoreScreens[i].Update(timeFactor, hasFocus ? controls : emptyControls);
             }
             for (int i = 0; i < highscoreScreens.Length; i++)
