@@ -11,7 +11,7 @@ namespace DistributedStorage
     public class KeyValueStore
     {
 
-        private StoreUpdatedCallback updated;
+        public event StoreUpdatedCallback Updated;
 
         private readonly Dictionary<string, StoreEntry> store;
 
@@ -51,16 +51,6 @@ namespace DistributedStorage
             }
         }
 
-        public event StoreUpdatedCallback Updated
-        {
-            [System.Runtime.CompilerServices.MethodImpl(
-                System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            add { updated += value; }
-            [System.Runtime.CompilerServices.MethodImpl(
-                System.Runtime.CompilerServices.MethodImplOptions.Synchronized)]
-            remove { updated -= value; }
-        }
-
         public void Put(string key, string data)
         {
             StoreEntry entry;
@@ -77,8 +67,8 @@ namespace DistributedStorage
                     store.Add(key, entry);
                 }
 
-                if (updated != null)
-                    updated(this);
+                if (Updated != null)
+                    Updated(this);
             }
         }
 
@@ -87,11 +77,11 @@ namespace DistributedStorage
             lock (this)
             {
                 store[key] = entry;
-                if (updated != null)
+                if (Updated != null)
                 {
                     var newstore = new KeyValueStore(StoreVersion);
                     newstore.Put(key, new StoreEntry(entry));
-                    updated(newstore);
+                    Updated(newstore);
                 }
             }
         }
@@ -114,8 +104,8 @@ namespace DistributedStorage
                 }
             }
 
-            if (raiseEvent && this.updated != null)
-                updated(this);
+            if (raiseEvent && this.Updated != null)
+                Updated(this);
         }
 
         public KeyValueStore GetDelta(Dictionary<string, int> remoteVersions)

@@ -37,41 +37,11 @@ namespace run.Menus
         /// <summary>
         /// Starts as an empty action so it can be invoked without a null check.
         /// </summary>
-        private Action guideBecameInvisible = () => { };
+        private event Action GuideBecameInvisible = () => { };
         private CurrentPlayer currentPlayer;
 
         protected bool InTrial { get; private set; }
         
-        /// <summary>
-        /// Handlers are combined with a compare-and-swap retry loop so concurrent subscribe or
-        /// unsubscribe calls do not lose each other.
-        /// </summary>
-        private event Action GuideBecameInvisible
-        {
-            add
-            {
-                Action prevHandler;
-                Action curHandler = guideBecameInvisible;
-                do
-                {
-                    prevHandler = curHandler;
-                    Action newHandler = (Action)Delegate.Combine(prevHandler, value);
-                    curHandler = System.Threading.Interlocked.CompareExchange(ref guideBecameInvisible, newHandler, prevHandler);
-                } while (curHandler != prevHandler);
-            }
-            remove
-            {
-                Action prevHandler;
-                Action curHandler = guideBecameInvisible;
-                do
-                {
-                    prevHandler = curHandler;
-                    Action newHandler = (Action)Delegate.Remove(prevHandler, value);
-                    curHandler = System.Threading.Interlocked.CompareExchange(ref guideBecameInvisible, newHandler, prevHandler);
-                } while (curHandler != prevHandler);
-            }
-        }
-
         private float CurrentX
         {
             // Horizontal board position from three slide tweens. Example: before entering all are
@@ -128,7 +98,7 @@ namespace run.Menus
             // overlay closes.
             if (!Guide.IsVisible)
             {
-                guideBecameInvisible();
+                GuideBecameInvisible();
             }
 
             notAllowedAlpha.Update(timeFactor);

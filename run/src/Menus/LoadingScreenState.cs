@@ -25,12 +25,7 @@ namespace run.Menus
             get { return 0.6f; }
         }
 
-        private LoadingScreenDoneCallback doneCallback;
-        public event LoadingScreenDoneCallback Done
-        {
-            add { doneCallback += value; }
-            remove { doneCallback -= value; }
-        }
+        public event LoadingScreenDoneCallback Done;
 
         public override bool ForegroundIfPrevious
         {
@@ -389,9 +384,8 @@ namespace run.Menus
                 if (controls.HasKeyBeenPressed(Keys.Enter) == true || controls.HasButtonBeenPressed(Buttons.A) == true)
                 {
                     activateSound.Play();
-                    // Throws if no Done handler was added, because doneCallback has no default
-                    // delegate.
-                    doneCallback();
+                    // Throws if no Done handler was added, because Done has no default delegate.
+                    Done();
                     done = true;
                 }
             }

@@ -15,19 +15,9 @@ namespace run.Ingame.Overlays
         /// Both events start with an empty handler so Invoke never hits null, even when nobody has
         /// subscribed.
         /// </summary>
-        private event System.Action backToMainMenu = () => { };
-        public event System.Action BackToMainMenu
-        {
-            add { backToMainMenu += value; }
-            remove { backToMainMenu -= value; }
-        }
+        public event System.Action BackToMainMenu = () => { };
 
-        private event System.Action continueGame = () => { };
-        public event System.Action ContinueGame
-        {
-            add { continueGame += value; }
-            remove { continueGame -= value; }
-        }
+        public event System.Action ContinueGame = () => { };
 
         public override bool CanPause
         {
@@ -47,7 +37,7 @@ namespace run.Ingame.Overlays
 
         void onResume()
         {
-            continueGame.Invoke();
+            ContinueGame.Invoke();
         }
 
         void onBackToMainMenu()
@@ -55,7 +45,7 @@ namespace run.Ingame.Overlays
             // Set before raising the event so the menu stops drawing during the exit transition
             // and cannot be picked again.
             pressedBackToMainMenu = true;
-            backToMainMenu.Invoke();
+            BackToMainMenu.Invoke();
         }
 
         public override void Update(float timeFactor, Controls controls, CurrentPlayer currentPlayer)
