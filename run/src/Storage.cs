@@ -87,19 +87,18 @@ namespace run
                 {
                     ensureCorrectContainer(containerName, () => 
                     {
-                        var s = store.GetStore();
-                        foreach (var e in s)
+                        foreach (var pair in store.GetStore())
                         {
                             // Each entry gets its own file, named by its key with the extension of
                             // fileName, holding the store version and its data version ahead of
                             // its data, as LoadKeyValueStore reads them.
                             var writer = new StringBuilder();
                             writer.AppendLine(store.StoreVersion);
-                            writer.AppendLine(e.Value.Version.ToString());
-                            writer.Append(e.Value.Data);
+                            writer.AppendLine(pair.Value.Version.ToString());
+                            writer.Append(pair.Value.Data);
                             try
                             {
-                                writeText(e.Key + Path.GetExtension(fileName), writer.ToString());
+                                writeText(pair.Key + Path.GetExtension(fileName), writer.ToString());
                             }
                             catch (IOException)
                             {

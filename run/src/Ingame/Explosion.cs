@@ -67,7 +67,7 @@ namespace run.Ingame {
             // The flag makes the shake and the kill happen on the first update only, not on every
             // frame.
             if (!killedStuff) {
-                Parent.shakeCam();
+                Parent.ShakeCam();
                 killStuff();
                 killedStuff = true;
             }

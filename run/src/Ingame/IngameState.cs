@@ -332,8 +332,8 @@ namespace run.Ingame
 
             // Pause, the buy prompt and the heartbeat are only checked with no overlay or with one
             // that allows pausing.
-            bool stopGame = currentOverlay == null || currentOverlay.CanPause;
-            if (stopGame)
+            bool canPause = currentOverlay == null || currentOverlay.CanPause;
+            if (canPause)
             {
                 // Also pauses when the Guide is open or the controller is disconnected.
                 if (controls.HasKeyBeenPressed(Keys.Enter) || controls.HasButtonBeenPressed(Buttons.Start) || Guide.IsVisible || !this.controls.ControllerConnected)
@@ -581,7 +581,7 @@ namespace run.Ingame
             }			
         }
 
-        public void shakeCam()
+        public void ShakeCam()
         {
             camera.Shake(20);
         }

@@ -23,7 +23,7 @@ namespace run.Ingame
 
         private Animation anim;
 
-        private Regularly regularly;
+        private Regularly spawnStars;
 
         private TimeOut leave;
 
@@ -62,18 +62,18 @@ namespace run.Ingame
 
             // Descends from -100 to 430 relative to the camera; the floating wobble only starts
             // once it arrives.
-            Linear posYtw = new Linear(500, -100, 430);
-            posYtw.OnDone += delegate
+            Linear descend = new Linear(500, -100, 430);
+            descend.OnDone += delegate
             {
                 floating = new Floating(40, 5);
             };
-            posY = posYtw;
+            posY = descend;
 
             // A zero float keeps Position valid before the descent ends.
             floating = new Floating(0, 0);
 
-            regularly = new Regularly(0.1f);
-            regularly.Triggered += delegate()
+            spawnStars = new Regularly(0.1f);
+            spawnStars.Triggered += delegate()
             {
                 Parent.CreateStar(Position + new Vector2(50, 30));
             };
@@ -88,15 +88,15 @@ namespace run.Ingame
                 // jump.
                 floating = new Linear(0, floating.Value, floating.Value);
 
-                Linear posYtw_ = new Linear(300, posY.Value, -100);
-                posYtw_.OnDone += delegate()
+                Linear ascend = new Linear(300, posY.Value, -100);
+                ascend.OnDone += delegate()
                 {
                     // Marked disposable only after the climb back to -100 ends, and onDone runs
                     // once at that point.
                     disposable = true;
                     onDone.Invoke();
                 };
-                posY = posYtw_;
+                posY = ascend;
             });
 
             posX = cam.Position.X + 550;
@@ -124,7 +124,7 @@ namespace run.Ingame
             anim.Update(eyeCandyTimeFactor);
             floating.Update(gameplayTimeFactor);
 
-            regularly.Update(gameplayTimeFactor);
+            spawnStars.Update(gameplayTimeFactor);
 
             leave.Update(gameplayTimeFactor);
             beforeDisappear.Update(gameplayTimeFactor);

@@ -48,12 +48,12 @@ namespace run.Ingame
             // look uniform.
             Vector2 offset = new Vector2(GameRandom.GetFloat(10f) - 5,
                 GameRandom.GetFloat(20f) - 10);
-            Vector2 sParticlePosition = new Vector2(70f, 20f);
-            Vector2 sParticleVelocity = new Vector2(350f*2f, 0f);
+            Vector2 smokePosition = new Vector2(70f, 20f);
+            Vector2 smokeVelocity = new Vector2(350f*2f, 0f);
 
             // Picks "smoke1_" or "smoke2_" at random.
-            Parent.CreateSmoke(Position + sParticlePosition + offset,
-                sParticleVelocity, string.Format("smoke{0:d}_",
+            Parent.CreateSmoke(Position + smokePosition + offset,
+                smokeVelocity, string.Format("smoke{0:d}_",
                 GameRandom.GetInt(2) + 1));
         }
 

@@ -68,7 +68,7 @@ namespace run.Ingame
         private void playDeathEffect()
         {
             Parent.CreateAttackingZombieParts(Position, isSpecial);
-            Parent.shakeCam();
+            Parent.ShakeCam();
 
             if (Parent.MuteSounds == false)
             {

@@ -45,20 +45,20 @@ namespace run.Ingame
 		public override void Update(float gameplayTimeFactor, float eyeCandyTimeFactor, Controls controls, Camera cam)
 		{
 			// only move this far if the player is still alive
-			float speed = Position.X + RunSpeed * gameplayTimeFactor;
+			float posX = Position.X + RunSpeed * gameplayTimeFactor;
 			if (Parent.GetObjectsByType(ObjectType.Player).Count > 0)
 			{
-				if (speed > cam.Position.X + maxDist)
-					speed = cam.Position.X + maxDist;
+				if (posX > cam.Position.X + maxDist)
+					posX = cam.Position.X + maxDist;
 			}
 			else
 			{
 				// reset position after zombie is off-screen
-				if (speed > cam.Position.X + 1280f)
-					speed = cam.Position.X - anim.CurrentFrame.Width;
+				if (posX > cam.Position.X + 1280f)
+					posX = cam.Position.X - anim.CurrentFrame.Width;
 			}
 
-			Position = new Vector2(speed, Position.Y);
+			Position = new Vector2(posX, Position.Y);
 
 			anim.Update(gameplayTimeFactor);
 		}

@@ -59,9 +59,9 @@ namespace run.Ingame.Overlays
 
             // Centers the frame on a 1280x720 screen; for example, a 200x100 frame is drawn at
             // (540, 310).
-            Vector2 lowerLeft = screenSize / 2.0f - frameSize / 2.0f;
+            Vector2 topLeft = screenSize / 2.0f - frameSize / 2.0f;
 
-            CurrentCountDown.Draw(spriteBatch, lowerLeft);
+            CurrentCountDown.Draw(spriteBatch, topLeft);
         }
     }
 }
