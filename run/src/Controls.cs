@@ -37,13 +37,11 @@ namespace run {
         }
 
         public bool HasKeyBeenPressed(Keys key) {
-            var kb = KeyboardState;
-            return kb.IsKeyDown(key) && PrevKeyboardState.IsKeyUp(key);
+            return KeyboardState.IsKeyDown(key) && PrevKeyboardState.IsKeyUp(key);
         }
 
         public bool HasButtonBeenPressed(Buttons button) {
-            var pad = GamePadState;
-            return pad.IsButtonDown(button) && PrevGamePadState.IsButtonUp(button);
+            return GamePadState.IsButtonDown(button) && PrevGamePadState.IsButtonUp(button);
         }
 
         /// <summary>
@@ -71,13 +69,11 @@ namespace run {
         }
 
         public bool LeftThumbstickDown() {
-            var pad = GamePadState;
             // Fires once as the stick crosses -0.4; holding it further down does not repeat.
-            return pad.ThumbSticks.Left.Y < -StickMovedThreshold && PrevGamePadState.ThumbSticks.Left.Y > -StickMovedThreshold;
+            return GamePadState.ThumbSticks.Left.Y < -StickMovedThreshold && PrevGamePadState.ThumbSticks.Left.Y > -StickMovedThreshold;
         }
         public bool LeftThumbstickUp() {
-            var pad = GamePadState;
-            return pad.ThumbSticks.Left.Y > StickMovedThreshold && PrevGamePadState.ThumbSticks.Left.Y < StickMovedThreshold;
+            return GamePadState.ThumbSticks.Left.Y > StickMovedThreshold && PrevGamePadState.ThumbSticks.Left.Y < StickMovedThreshold;
         }
 
         public List<string> GetFriendGamerTags() {

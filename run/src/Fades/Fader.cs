@@ -20,9 +20,7 @@ namespace run.Fades
 
             // Multiplying means alpha is 1 only between the end of the fade-in and the start of
             // the fade-out, and either fade can hide the item.
-            float alpha = fadeInAlpha * fadeOutAlpha;
-
-            return alpha;
+            return fadeInAlpha * fadeOutAlpha;
         }
     }
 }

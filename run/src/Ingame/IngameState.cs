@@ -157,7 +157,7 @@ namespace run.Ingame
             // 0, and skips the countdown overlay.
             int playerOffset = retry ? 550 : 4100;
 
-            player = new Player(this, 0, playerOffset, content);
+            player = new Player(this, GroundY, playerOffset, content);
             particleEngine = new ParticleEngine(content);
 
             camera = new Camera(camOffset);

@@ -57,8 +57,7 @@ namespace run.Ingame
 
 			// Horizontal drift follows gameplay time but the fall follows eye-candy time, so the
 			// two can run at different rates.
-			Vector2 tmp = new Vector2(velocity.X * gameplayTimeFactor, velocity.Y * eyeCandyTimeFactor);
-			position += tmp;
+			position += new Vector2(velocity.X * gameplayTimeFactor, velocity.Y * eyeCandyTimeFactor);
 			rotation += velocity.X * rotationSpeed * 0.015f * eyeCandyTimeFactor;
 			anim.Update(eyeCandyTimeFactor);
 			// Debris dies once it falls more than 720 units below the camera origin, roughly one

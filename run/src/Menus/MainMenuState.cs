@@ -73,7 +73,7 @@ namespace run.Menus
 			pressStart = new Animation(content, 0.2f, 0.0f, true, "pressstart1", "pressstart2");
 			// A zero-valued drop keeps "press start" on screen; 300 keeps it pushed off below when
 			// the splash is skipped.
-			pressStartLeave = showPressStart ? (Tweenings.Drop)new Tweenings.EmptyDrop(0f) : new Tweenings.EmptyDrop(300f);
+			pressStartLeave = showPressStart ? new Tweenings.EmptyDrop(0f) : new Tweenings.EmptyDrop(300f);
 			activateSound = content.Load<SoundEffect>("menu_accept");
 
 			foregroundScale = new Tweenings.FloatingBetween(1f, 1.2f, 0.2f);

@@ -66,9 +66,8 @@ namespace run.Ingame.ObstacleSpawning
         {
             curDistance += distDelta;
 
-            // The counter never changes, so this loops while the queue has items, and the break
-            // exits once the head is still ahead.
-            for (int i = 0; i < obstacleQueue.Count; i--, i++)
+            // Loops while the queue has items; the break exits once the head is still ahead.
+            while (obstacleQueue.Count > 0)
             {
                 QueuedObstacle nextObstacle = obstacleQueue[0];
                 // Entries must be added in increasing order, because only the head is checked.

@@ -247,21 +247,21 @@ namespace run.Ingame.ObstacleSpawning
         {
             // 1280 ahead of the camera places the obstacle just beyond the right edge, assuming a
             // 1280-wide view.
-            var obj = new Mine(gameState, cam.Position.X + 1280, 0, content);
+            var obj = new Mine(gameState, cam.Position.X + 1280, IngameState.GroundY, content);
             gameState.AddObject(obj);
         }
 
         private void spawnMissile(Camera cam)
         {
             // Missiles spawn closer, 850 ahead, unlike mines and zombies.
-            var obj = new Missile(gameState, cam.Position.X + 850, 0, content);
+            var obj = new Missile(gameState, cam.Position.X + 850, IngameState.GroundY, content);
             gameState.AddObject(obj);
         }
 
         private void spawnAttackingZombie(Camera cam)
         {
             // Roughly one zombie in five gets true for the last constructor flag.
-            var obj = new RightZombie(gameState, cam.Position.X + 1280, 0, content, GameRandom.GetFloat() < 0.2f);
+            var obj = new RightZombie(gameState, cam.Position.X + 1280, IngameState.GroundY, content, GameRandom.GetFloat() < 0.2f);
             gameState.AddObject(obj);
         }
     }
