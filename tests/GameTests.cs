@@ -24,7 +24,7 @@ using static Tests.GameDriver;
 namespace Tests
 {
     /// <summary>
-    /// The jobs of the game, each played from the start in a game process of its own.
+    /// The features of the game, each played from the start in a game process of its own.
     /// </summary>
     public class GameTests
     {
