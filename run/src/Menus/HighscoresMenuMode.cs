@@ -71,13 +71,13 @@ namespace run.Menus
             // in focus receives the real controls.
             for (int i = 0; i < offlineHighscoreScreens.Length; i++)
             {
-                bool hasFocus = !(currentPlayer.PlayerOnline || Guide.IsTrialMode) && currentScreen == i;
+                bool hasFocus = currentHighscoreScreens == offlineHighscoreScreens && currentScreen == i;
                 offlineHighscoreScreens[i].Update(timeFactor, hasFocus ? controls : emptyControls);
             }
             for (int i = 0; i < highscoreScreens.Length; i++)
             {
-                // Must match the set chosen above, or a screen would take input while hidden.
-                bool hasFocus = (currentPlayer.PlayerOnline || Guide.IsTrialMode) && currentScreen == i;
+                // Focus follows the set chosen above, so a hidden screen never takes input.
+                bool hasFocus = currentHighscoreScreens == highscoreScreens && currentScreen == i;
                 highscoreScreens[i].Update(timeFactor, hasFocus ? controls : emptyControls);
             }
 
